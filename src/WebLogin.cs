@@ -33,6 +33,19 @@ namespace Melvaren.Spider.Framework.Core
             loginRequest.UserAgent = string.IsNullOrEmpty(userAgent)
                 ? "Mozilla/5.0 (Windows; U; Windows NT 6.1; ru; rv:1.9.2.3) Gecko/20100401 Firefox/4.0 (.NET CLR 3.5.30729)"
                 : userAgent;
+
+            IWebProxy webProxy = this.GetWebProxy();
+            if (null != webProxy)
+            {
+                loginRequest.Proxy = webProxy;
+            }
+
+            string referer = this.GetReferer();
+            if (referer != null && "" != referer)
+            {
+                loginRequest.Referer = referer;
+            }
+
             // The body is sent only when method is exactly "POST" (case-sensitive) and args is not
             // null; in every other case the request keeps its default method and args are ignored.
             if ("POST" == method && null != args)
@@ -48,18 +61,6 @@ namespace Melvaren.Spider.Framework.Core
                 {
                     stream.Write(loginRequestData, 0, loginRequestData.Length);
                 }
-            }
-
-            IWebProxy webProxy = this.GetWebProxy();
-            if (null != webProxy)
-            {
-                loginRequest.Proxy = webProxy;
-            }
-
-            string referer = this.GetReferer();
-            if (referer != null && "" != referer)
-            {
-                loginRequest.Referer = referer;
             }
 
             // receive loginResponse
